@@ -12,7 +12,7 @@ public class GameData
 
     public int[] generationSpriteIndex = new int[11];
 
-    public float[] genCost = new float[10];
+    public float[] genCost = new float[11];
     public int[] beingsInGen = new int[11];
     public int[] generationStrength = new int[11];
     public int[] generationSpeed = new int[11];

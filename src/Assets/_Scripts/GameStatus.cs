@@ -16,7 +16,7 @@ public class GameStatus : MonoBehaviour
 
     //Upgrade Stuff;
     [SerializeField] public float statUpgradeCost = 100f;
-    [SerializeField] public float[] generationCost = new float[10];
+    [SerializeField] public float[] generationCost = new float[11];
     [SerializeField] Text[] statValueText = new Text[3];
     [SerializeField] Text[] statCostText = new Text[3];
 

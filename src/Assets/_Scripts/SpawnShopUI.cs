@@ -57,6 +57,7 @@ public class SpawnShopUI : MonoBehaviour
 
     public void BuyBeing(int gen) {
         if(gameStatus.GetCurrency() > gameStatus.generationCost[gen]) {
+            gameStatus.ChangeCurrency(false, gameStatus.generationCost[gen]);
             SpawnBeing(gen);
             IncreaseCost(gen);
             UpdateCostText(gen);
