@@ -94,7 +94,10 @@ public static class Game
     {
         var screen = new StringBuilder();
         screen.AppendLine($"time {Time.time:0.00}s, camera at {At(Object.FindObjectOfType<Camera>())}");
-        screen.AppendLine(string.Join(" | ", texts.Values.Where(t => t.gameObject.activeInHierarchy).Select(t => t.gameObject.name + ": " + t.text)));
+        foreach (var shown in texts.Values.Where(t => t.gameObject.activeInHierarchy).GroupBy(t => t.transform.parent.gameObject.name))
+        {
+            screen.AppendLine(shown.Key + ": " + string.Join(" | ", shown.Select(t => t.gameObject.name + " " + t.text)));
+        }
         foreach (var being in Object.FindObjectsOfType<Evolver>())
         {
             screen.AppendLine($"being gen {being.generation}, sprite {being.GetComponent<SpriteRenderer>().sprite.name}, at {At(being)}");
