@@ -121,9 +121,9 @@ namespace UnityEngine
                 var gameObject = obj as GameObject ?? ((Component)obj).gameObject;
                 gameObject.destroyed = true;
                 gameObject.components.ForEach(c => c.destroyed = true);
-                components.RemoveAll(c => c.destroyed);
             }
             destroying.Clear();
+            components.RemoveAll(c => c.destroyed);
             routines.RemoveAll(r => r.done || r.owner.destroyed);
             keyDown = KeyCode.None;
         }
