@@ -54,7 +54,8 @@ public class JobTests : IDisposable
     }
 
     static string Text(string name) => Game.texts[name].text;
-    static Evolver[] Beings() => Object.FindObjectsOfType<Evolver>();
+    // Front first, as the mouse picks them: a drag of the first never takes up one lying over it.
+    static Evolver[] Beings() => Object.FindObjectsOfType<Evolver>().OrderBy(b => b.transform.position.z).ToArray();
     static BeingDeployment[] Eggs() => Object.FindObjectsOfType<BeingDeployment>();
     static Vector3 At<T>() where T : Component => Object.FindObjectOfType<T>().transform.position;
 
@@ -77,6 +78,15 @@ public class JobTests : IDisposable
         Host.Frame();
         Host.Mouse(target().x, target().y, false);
         Host.Frame();
+    }
+
+    // Toggles a screen twice, a frame apart, mid-slide: it must go back and settle.
+    static void ToggleTwice(string button)
+    {
+        Assert.True(Game.Press(button));
+        Host.Frame();
+        Assert.True(Game.Press(button));
+        Host.Run(1);
     }
 
     static void AssertInPage(Component component, int page)
@@ -247,6 +257,8 @@ public class JobTests : IDisposable
         Assert.True(Game.Press("shop"));
         Host.Run(1);
         Assert.Equal(10, At<SpawnShopUI>().y);
+        ToggleTwice("shop");
+        Assert.Equal(10, At<SpawnShopUI>().y);
     }
 
     [Fact]
@@ -260,6 +272,8 @@ public class JobTests : IDisposable
         Assert.True(Game.Press("info"));
         Host.Run(1);
         Assert.Equal(10, At<GenInfoUI>().y);
+        ToggleTwice("info");
+        Assert.Equal(10, At<GenInfoUI>().y);
     }
 
     [Fact]
@@ -272,6 +286,8 @@ public class JobTests : IDisposable
         Assert.Equal(new Vector2(6, 0), (Vector2)At<UpgradesUI>());
         Game.Press("upgrades");
         Host.Run(1);
+        Assert.Equal(new Vector2(6, -10), (Vector2)At<UpgradesUI>());
+        ToggleTwice("upgrades");
         Assert.Equal(new Vector2(6, -10), (Vector2)At<UpgradesUI>());
     }
 
@@ -297,17 +313,27 @@ public class JobTests : IDisposable
         Assert.Equal(new[] { 1, 1 }, saved["beingsInGen"].Take(2).Select(n => (int)n));
         Load();
         Assert.Equal(new[] { 0, 1 }, Beings().Select(b => b.generation).Order());
+        // The autosave comes again every 30 s.
+        Host.Run(30);
+        File.Delete(SavePath);
+        Host.Run(30);
+        Assert.True(File.Exists(SavePath));
     }
 
     [Fact]
     public void MergingTwoOfGenerationTenWins()
     {
+        var log = new StringWriter();
+        Console.SetError(log);
         Load(NewSave(10, 0, 10, 10));
         Host.Run(1);
         var beings = Beings();
         Drag(beings[0], () => beings[1].transform.position);
         Assert.False(File.Exists(SavePath));
         Assert.True(Host.quit);
+        // The win stops there: no save of a generation 11, no pick menu.
+        Assert.DoesNotContain("Error", log.ToString());
+        Assert.False(Game.Press("pick-strength"));
     }
 
     [Fact]

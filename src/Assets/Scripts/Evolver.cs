@@ -260,6 +260,7 @@ public class Evolver : MonoBehaviour
         {
             gameStatus.Delete();
             Application.Quit();
+            return;
         }
         gameStatus.UpdateBeingsInAllGens();
 

@@ -44,8 +44,10 @@ public class GameStatus : MonoBehaviour
     }
 
     IEnumerator AutoSave() {
-        yield return new WaitForSeconds(30);
-        Save();
+        while(true) {
+            yield return new WaitForSeconds(30);
+            Save();
+        }
     }
 
     private void setGenSpriteIndex() {
@@ -58,6 +60,7 @@ public class GameStatus : MonoBehaviour
         highestGeneration = gen;
         if(highestGeneration == 11) {
             Application.Quit();
+            return;
         }
         Save();
     }

@@ -20,6 +20,7 @@ public class GenInfoUI : MonoBehaviour
     }
 
     public void ToggleGenInfo() {
+        StopAllCoroutines();
         StartCoroutine(ToggleMenu());
     }
 

@@ -36,6 +36,7 @@ public class SpawnShopUI : MonoBehaviour
     }
 
     public void ToggleUI() {
+        StopAllCoroutines();
         StartCoroutine(ToggleMenu());
     }
 

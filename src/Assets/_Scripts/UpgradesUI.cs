@@ -17,6 +17,7 @@ public class UpgradesUI : MonoBehaviour
     }
 
     public void ToggleUpgrades() {
+        StopAllCoroutines();
         StartCoroutine(ToggleMenu());
     }
 
