@@ -13,7 +13,7 @@ public class UpgradesUI : MonoBehaviour
         changeArea = FindObjectOfType<ChangeArea>();
         yPosition[0] = -10f;
         yPosition[1] = 0f;
-        transform.position = new Vector2(0f, -10f);
+        transform.position = new Vector2(0f, yPosition[0]);
     }
 
     public void ToggleUpgrades() {
