@@ -41,7 +41,7 @@ public class GenInfoUI : MonoBehaviour
     }
 
     public void SpawnPanel() {
-        genInfoPanel[Mathf.RoundToInt(gameStatus.getHighestGen())].gameObject.SetActive(true);
+        genInfoPanel[gameStatus.getHighestGen()].gameObject.SetActive(true);
     }
 
     public void RespawnPanel(int g) {
