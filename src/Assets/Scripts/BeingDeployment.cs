@@ -34,7 +34,7 @@ public class BeingDeployment : MonoBehaviour
         being = Instantiate(being, transform.position, Quaternion.identity);
         beingSpawner.RemoveDeployer();
 
-        being.GetComponent<Evolver>().SpawnBeing(0);
+        being.SpawnBeing(0);
         gameStatus.UpdateBeingsInAllGens();
         Destroy(gameObject);
     }

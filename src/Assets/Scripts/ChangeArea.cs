@@ -17,20 +17,20 @@ public class ChangeArea : MonoBehaviour
     {
         if (page >= maxPage)
         {
-            nextButton.GetComponent<Button>().interactable = false;
+            nextButton.interactable = false;
         } else
         {
-            nextButton.GetComponent<Button>().interactable = true;
+            nextButton.interactable = true;
 
         }
 
         if (page <= minPage)
         {
-            prevButton.GetComponent<Button>().interactable = false;
+            prevButton.interactable = false;
         } else
         {
 
-            prevButton.GetComponent<Button>().interactable = true;
+            prevButton.interactable = true;
         }
 
         StartCoroutine(ChangePage());
@@ -54,23 +54,23 @@ public class ChangeArea : MonoBehaviour
         if (page >= maxPage)
         {
             Debug.Log("No longer Interactable");
-            nextButton.GetComponent<Button>().interactable = false;
+            nextButton.interactable = false;
         }
         else
         {
             Debug.Log("Interactable");
 
-            nextButton.GetComponent<Button>().interactable = true;
+            nextButton.interactable = true;
         }
 
         if (page <= minPage)
         {
-            prevButton.GetComponent<Button>().interactable = false;
+            prevButton.interactable = false;
         }
         else
         {
 
-            prevButton.GetComponent<Button>().interactable = true;
+            prevButton.interactable = true;
         }
         targetPos = new Vector2(page * 6, 0);
         StartCoroutine(ChangePage());
@@ -83,23 +83,23 @@ public class ChangeArea : MonoBehaviour
         if (page >= maxPage)
         {
             Debug.Log("No longer Interactable");
-            nextButton.GetComponent<Button>().interactable = false;
+            nextButton.interactable = false;
         }
         else
         {
             Debug.Log("Interactable");
 
-            nextButton.GetComponent<Button>().interactable = true;
+            nextButton.interactable = true;
         }
 
         if (page <= minPage)
         {
-            prevButton.GetComponent<Button>().interactable = false;
+            prevButton.interactable = false;
         }
         else
         {
 
-            prevButton.GetComponent<Button>().interactable = true;
+            prevButton.interactable = true;
         }
         targetPos = new Vector2(page * 6, 0);
         StartCoroutine(ChangePage());
@@ -116,23 +116,23 @@ public class ChangeArea : MonoBehaviour
         if (page >= maxPage)
         {
             Debug.Log("No longer Interactable");
-            nextButton.GetComponent<Button>().interactable = false;
+            nextButton.interactable = false;
         }
         else
         {
             Debug.Log("Interactable");
 
-            nextButton.GetComponent<Button>().interactable = true;
+            nextButton.interactable = true;
         }
 
         if (page <= minPage)
         {
-            prevButton.GetComponent<Button>().interactable = false;
+            prevButton.interactable = false;
         }
         else
         {
 
-            prevButton.GetComponent<Button>().interactable = true;
+            prevButton.interactable = true;
         }
 
     }
