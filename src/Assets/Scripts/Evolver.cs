@@ -387,7 +387,7 @@ public class Evolver : MonoBehaviour
         return produceIntervalTime;
     }
 
-    public float GetProduceExtrChance()
+    public float GetProduceExtraChance()
     {
         return produceExtraChance;
     }
