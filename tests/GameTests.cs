@@ -1,4 +1,4 @@
-// One short test a job of JOBS.md, through the scene the example builds, then the rules the jobs rest on.
+// One short test for each thing a player does, through the scene the example builds, then the rules those rest on.
 using System;
 using System.IO;
 using System.Linq;
@@ -9,12 +9,12 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests : IDisposable
+public class GameTests : IDisposable
 {
     readonly string folder = Directory.CreateTempSubdirectory("program-").FullName;
     GameStatus status;
 
-    public JobTests()
+    public GameTests()
     {
         Application.persistentDataPath = folder;
     }
